@@ -1348,6 +1348,7 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 				if (!firstTimeUpdatedSubLevelState)
 				{
 					FindObjectOfType<AppDirector>().PlaySfx("correct", 1.0f);
+					CheckWin();
 				}
 			}
 		}

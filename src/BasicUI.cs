@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class BasicUI : MonoBehaviour
+{
+	public abstract void UpdateSize();
+}
