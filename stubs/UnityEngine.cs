@@ -548,7 +548,7 @@ namespace UnityEngine
 	{
 		private const string FileName = "PlayerPrefs.txt";
 
-		private static Dictionary<string, string> values;
+		internal static Dictionary<string, string> values;
 
 		private static Dictionary<string, string> Values
 		{
@@ -595,7 +595,8 @@ namespace UnityEngine
 		}
 	}
 
-	// The host's side of the engine: it loads a scene, registers prefabs, sets a frame's input and runs frames.
+	// The host's side of the engine: it loads a scene (and reads PlayerPrefs anew, as at a start), registers prefabs,
+	// sets a frame's input and runs frames.
 	public static class Engine
 	{
 		internal static List<GameObject> objects = new List<GameObject>();
@@ -617,6 +618,7 @@ namespace UnityEngine
 			awoken.Clear();
 			started.Clear();
 			routines.Clear();
+			PlayerPrefs.values = null;
 			quit = false;
 		}
 
