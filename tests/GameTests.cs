@@ -122,9 +122,9 @@ public class GameTests
 	public void ShuffleMovesTheLetters()
 	{
 		NewGame();
-		string before = GameHost.Show();
-		string after = Play("/shuffle");
-		Assert.NotEqual(before.Split('\n')[1], after.Split('\n')[1]);
+		string before = GameHost.Show().Split('\n')[1];
+		Play("/shuffle");
+		Assert.NotEqual(before, GameHost.Show().Split('\n')[1]);
 	}
 
 	[Fact]
