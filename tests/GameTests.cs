@@ -51,6 +51,7 @@ public class GameTests
 		string screen = Play(WebLevel.GetSingleton().getAnswersOfLevel(player.currentRandomLevel).ToArray());
 		Assert.Contains("RANDOM LEVEL CLEARED!", screen);
 		Assert.Equal(1, player.currentArcadeLevel);
+		Assert.Equal(0, PlayerPrefs.GetInt("currentRandomSubLevel", -1));
 		Assert.Contains("LEVEL " + player.currentRandomLevel + " ", Play("/continue"));
 		Assert.Contains("LEVEL 1 ", Play("/arcade"));
 	}
