@@ -47,7 +47,9 @@ public static class GameHost
 		scene.answerBoard = Child("AnswerBoard", root);
 		scene.characterTray = Child("CharacterTray", root);
 		((RectTransform)scene.characterTray.transform).sizeDelta = new Vector2(1242.0f, 800.0f);
+		scene.characterTray.transform.localPosition = new Vector3(0.0f, -704.0f, 0.0f);
 		scene.characterButtonArea = Child("CharacterButtonArea", scene.characterTray);
+		scene.characterButtonArea.transform.localPosition = new Vector3(0.0f, -64.0f, 0.0f);
 		scene.currentAnswerText = Child("CurrentAnswerText", root, true);
 		scene.syncText = Child("SyncText", root, true);
 		scene.endGameElement = Child("EndGameElement", root);

@@ -85,7 +85,7 @@ public class iTween : MonoBehaviour
 		float eased = progress;
 		if (progress < 1.0f)
 		{
-			eased = EaseType.easeOutBack.Equals(args["easeType"]) ? 1.0f + 2.70158f * Ease(progress - 1.0f, 3) + 1.70158f * Ease(progress - 1.0f, 2) : 1.0f - Ease(2.0f, -10.0f * progress);
+			eased = EaseType.easeOutBack.Equals(args["easeType"]) ? 1.0f + 2.70158f * Power(progress - 1.0f, 3) + 1.70158f * Power(progress - 1.0f, 2) : 1.0f - Power(2.0f, -10.0f * progress);
 		}
 		if (property == "color")
 		{
@@ -108,7 +108,7 @@ public class iTween : MonoBehaviour
 		}
 	}
 
-	private static float Ease(float value, float power)
+	private static float Power(float value, float power)
 	{
 		return (float)Math.Pow(value, power);
 	}
