@@ -199,7 +199,7 @@ public static class GameHost
 		for (int i = 0; i < letters.Length; i++)
 		{
 			CharacterButton[] matching = buttons.Where(button => button.character == letters[i].ToString()).ToArray();
-			CharacterButton target = matching.FirstOrDefault(button => LetterAt(line, button.transform.position) == null);
+			CharacterButton target = matching.FirstOrDefault(button => !ButtonsOnLine(line, buttons).Contains(button));
 			target = target != null ? target : matching.FirstOrDefault();
 			if (target == null)
 			{
@@ -215,23 +215,16 @@ public static class GameHost
 			{
 				scene.OnDrag(eventData);
 			}
-			string points = string.Concat(Enumerable.Range(0, Math.Max(0, line.positionCount - 1)).Select(point => LetterAt(line, line.GetPosition(point))));
+			string points = string.Concat(ButtonsOnLine(line, buttons).Select(button => button.character));
 			Console.WriteLine("[swipe] line " + points + " word " + scene.currentAnswerText.GetComponent<Text>().text);
 		}
 		scene.OnEndDrag(new PointerEventData());
 	}
 
-	private static string LetterAt(LineRenderer line, Vector3 position)
+	// The line's points but the last (the finger) are the centres of the buttons on it, in order.
+	private static CharacterButton[] ButtonsOnLine(LineRenderer line, CharacterButton[] buttons)
 	{
-		for (int i = 0; i < line.positionCount - 1; i++)
-		{
-			Vector3 point = line.GetPosition(i);
-			if (Math.Abs(point.x - position.x) < 0.5f && Math.Abs(point.y - position.y) < 0.5f)
-			{
-				return scene.characterButtonArea.GetComponentsInChildren<CharacterButton>().First(button => Math.Abs(button.transform.position.x - point.x) < 0.5f && Math.Abs(button.transform.position.y - point.y) < 0.5f).character;
-			}
-		}
-		return null;
+		return Enumerable.Range(0, Math.Max(0, line.positionCount - 1)).Select(i => line.GetPosition(i)).Select(point => buttons.First(button => Math.Abs(button.transform.position.x - point.x) < 0.5f && Math.Abs(button.transform.position.y - point.y) < 0.5f)).ToArray();
 	}
 
 	public static string Show()
