@@ -1293,6 +1293,8 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 		if (player.GotSyncError())
 		{
 			syncText.GetComponent<Text>().text = "Connection Lost";
+			continueButton.SetActive(true);
+			GlobalState.allowUserInput = true;
 		}
 		else
 		{
