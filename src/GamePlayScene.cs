@@ -1397,8 +1397,8 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 		{
 			DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 			long nowTime = (System.DateTime.UtcNow.Ticks - epochStart.Ticks) / System.TimeSpan.TicksPerMillisecond;
-			long timeLeft = player.freeGoldRegenCounter - nowTime;
-			if (timeLeft < 0)
+			long freeGoldTimeLeft = player.freeGoldRegenCounter - nowTime;
+			if (freeGoldTimeLeft < 0)
 			{
 				if (AdsHelper.GetSingleton().IsThereAnyRewardedAdsReady())
 				{
@@ -1420,10 +1420,10 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 					freeCoinsButton.GetComponentInChildren<Text>().fontSize = FreeCoinsButtonTextSizeDeactive;
 				}
 
-				timeLeft = timeLeft / 1000;
-				long h = (timeLeft/ 3600);
-				long m = ((timeLeft - (h * 3600)) / 60);
-				long s = timeLeft - (h * 3600) - (m * 60);
+				freeGoldTimeLeft = freeGoldTimeLeft / 1000;
+				long h = (freeGoldTimeLeft/ 3600);
+				long m = ((freeGoldTimeLeft - (h * 3600)) / 60);
+				long s = freeGoldTimeLeft - (h * 3600) - (m * 60);
 				
 				string textH = string.Empty;
 				if (h < 10)
