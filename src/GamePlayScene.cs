@@ -1395,8 +1395,8 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 
 		if (player.playerId >= 1 || player.dbMode == MobileDbMode)
 		{
-			DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-			long nowTime = (System.DateTime.UtcNow.Ticks - epochStart.Ticks) / System.TimeSpan.TicksPerMillisecond;
+			DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			long nowTime = (DateTime.UtcNow.Ticks - epochStart.Ticks) / TimeSpan.TicksPerMillisecond;
 			long freeGoldTimeLeft = player.freeGoldRegenCounter - nowTime;
 			if (freeGoldTimeLeft < 0)
 			{
