@@ -860,7 +860,7 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 			totalAnswerSlotWidth = 0.0f;
 		}
 		
-		totalAnswerSlotHeight = (answerSlotHeight) * numOfAnswerRows + answerSlotPaddingY * (numOfAnswerRows - 1);
+		totalAnswerSlotHeight = answerSlotHeight * numOfAnswerRows + answerSlotPaddingY * (numOfAnswerRows - 1);
 	}
 	
 	private void UpdateCharacterButtonPositions(bool needAnimation = false)
@@ -1109,10 +1109,9 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 			{
 				GameObject correctAnswerText = correctAnswerTexts[i];
 				correctAnswerText.transform.localScale = new Vector3(1.25f, 1.25f, 1.0f);
-				float time = 0.6f;
 				Hashtable args = new Hashtable();
 				args.Add("scale", new Vector3(1.0f, 1.0f, 1.0f));
-				args.Add("time", time);
+				args.Add("time", 0.6f);
 				args.Add("looptype", iTween.LoopType.none);
 				args.Add("easeType", iTween.EaseType.easeOutExpo);
 				iTween.ScaleTo(correctAnswerText, args);
@@ -1309,9 +1308,7 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 	
 	private void PlayStars()
 	{
-		string prefabPath = "Prefabs/StarsYellow";
-		
-		GameObject starPrefab = Instantiate(Resources.Load(prefabPath)) as GameObject;
+		GameObject starPrefab = Instantiate(Resources.Load("Prefabs/StarsYellow")) as GameObject;
 		starPrefab.transform.position = new Vector3(clearedText.transform.position.x, clearedText.transform.position.y, -3.0f);
 		starPrefab.GetComponent<ParticleSystem>().startSize = 1.2f * GlobalState.MinRatio;
 		starPrefab.GetComponent<ParticleSystem>().startSize = 1.6f * GlobalState.MinRatio;
@@ -1373,10 +1370,9 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 			if (revealButton.activeSelf)
 			{
 				revealButton.transform.localScale = new Vector3(1.25f, 1.25f, 1.0f);
-				float time = 0.6f;
 				Hashtable args = new Hashtable();
 				args.Add("scale", new Vector3(1.0f, 1.0f, 1.0f));
-				args.Add("time", time);
+				args.Add("time", 0.6f);
 				args.Add("looptype", iTween.LoopType.none);
 				args.Add("easeType", iTween.EaseType.easeOutExpo);
 				iTween.ScaleTo(revealButton, args);
