@@ -1310,7 +1310,6 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 	{
 		GameObject starPrefab = Instantiate(Resources.Load("Prefabs/StarsYellow")) as GameObject;
 		starPrefab.transform.position = new Vector3(clearedText.transform.position.x, clearedText.transform.position.y, -3.0f);
-		starPrefab.GetComponent<ParticleSystem>().startSize = 1.2f * GlobalState.MinRatio;
 		starPrefab.GetComponent<ParticleSystem>().startSize = 1.6f * GlobalState.MinRatio;
 		starPrefab.GetComponent<ParticleSystem>().loop = false;
 		starPrefab.AddComponent<ParticleSystemAutoDestroy>();
@@ -1508,8 +1507,6 @@ public class GamePlayScene : BasicUI, IBeginDragHandler, IDragHandler, IEndDragH
 			answerBoard.transform.localPosition = new Vector3(-totalAnswerSlotWidth * 0.5f * answerBoard.transform.localScale.x, 0.14221014f * Screen.height + totalAnswerSlotHeight * 0.5f * answerBoard.transform.localScale.y, 0.0f);
 			
 			// cleared
-			endGameElement.transform.localScale = vector;
-
 			endGameElement.transform.localScale = vector;
 			
 			clearedText.transform.localPosition = new Vector3(0.0f, 160.0f, 0.0f);
